@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -24,6 +25,8 @@ public class GameScene
     readonly List<GameObject> objects = new List<GameObject>();
     readonly List<CanvasGroup> groups = new List<CanvasGroup>();
     readonly Dictionary<Button, Action> clicks = new Dictionary<Button, Action>();
+    static readonly FieldInfo gridBlocks = typeof(GameManager).GetField("blocks", BindingFlags.Instance | BindingFlags.NonPublic);
+    static readonly FieldInfo gridCells = typeof(GameManager).GetField("backgroundBlocks", BindingFlags.Instance | BindingFlags.NonPublic);
 
     public static GameScene Load()
     {
@@ -299,17 +302,18 @@ public class GameScene
         return screen.ToString();
     }
 
-    // A letter for a block (A for the palette's first colour), '.' for a grid cell, a blank elsewhere.
+    // A letter for a block (A for the palette's first colour), '.' for a grid cell, a blank elsewhere:
+    // what the game holds in its grid and places on the screen there.
     char Cell(int x, int y)
     {
         Vector3 cell = gameManager.GridTo2DPos(x, y, 0);
-        Block block = colourManager.activeBlockObjects.FirstOrDefault(b => Shown(b, cell));
-        if (block)
+        Block block = ((Block[,])gridBlocks.GetValue(gameManager))?[x, y];
+        if (block && Shown(block, cell))
         {
             int colour = colourManager.selectedColourPalette.activeBlockColours.FindIndex(c => c == block.blockColour);
             return colour < 0 ? '?' : (char)('A' + colour);
         }
-        return colourManager.backgroundBlockObjects.Any(b => Shown(b, cell)) ? '.' : ' ';
+        return ((List<Block>)gridCells.GetValue(gameManager)).Any(b => Shown(b, cell)) ? '.' : ' ';
     }
 
     static bool Shown(Block block, Vector3 cell)

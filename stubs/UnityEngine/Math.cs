@@ -174,6 +174,11 @@ namespace UnityEngine
     {
         static System.Random random = new System.Random();
 
+        public static void InitState(int seed)
+        {
+            random = new System.Random(seed);
+        }
+
         // An int from min up to max, max excluded.
         public static int Range(int min, int max)
         {

@@ -974,8 +974,20 @@ public class GameManager : MonoBehaviour {
 
         BinaryFormatter formatter = new BinaryFormatter();
         formatter.Binder = new GameDataBinder();
-        GameData data = (GameData)formatter.Deserialize(file);
-        file.Close();
+        GameData data;
+        try
+        {
+            data = (GameData)formatter.Deserialize(file);
+        }
+        catch (SerializationException e)
+        {
+            Debug.LogError(e.Message);
+            return;
+        }
+        finally
+        {
+            file.Close();
+        }
 
         primaryHighScore = data.primary_HighScore;
         secondaryHighScore = data.secondary_HighScore;
