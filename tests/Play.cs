@@ -91,6 +91,7 @@ public class Play : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        Assert.DoesNotContain("Exception:", log.ToString());
         PlayerPrefs.DeleteAll();
         StandInStore.paid = false;
         Application.platform = RuntimePlatform.LinuxPlayer;
