@@ -144,7 +144,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
         {
-            return Player.StartCoroutine(this, routine);
+            return Player.StartCoroutine(routine);
         }
     }
 
