@@ -17,7 +17,6 @@ public class GameScene
     public GameManager gameManager;
     public AdManager adManager;
     public ColourManager colourManager;
-    public IAPManager iapManager;
     public InputController inputController;
     public AudioSource audioSource;
     public List<ColourPalette> palettes = new List<ColourPalette>();
@@ -107,7 +106,7 @@ public class GameScene
         GameManager gm = gameManager = manager.AddComponent<GameManager>();
         AdManager ads = adManager = manager.AddComponent<AdManager>();
         ColourManager colours = colourManager = manager.AddComponent<ColourManager>();
-        IAPManager store = iapManager = manager.AddComponent<IAPManager>();
+        IAPManager store = manager.AddComponent<IAPManager>();
         inputController = Make<InputController>("Input");
 
         // The prefabs are assets, not objects of the scene.

@@ -13,7 +13,7 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo }
 
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum LogBehaviour { ErrorsOnly }
 
     public delegate T DOGetter<out T>();
 

@@ -8,11 +8,11 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable }
+    public enum ProductType { NonConsumable }
 
     public enum InitializationFailureReason { PurchasingUnavailable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public enum PurchaseFailureReason { PaymentDeclined }
 
