@@ -1,5 +1,6 @@
 // Stand-in for the Unity Ads service (UnityEngine.Advertisements), which is not rebuilt: an ad is
-// always ready, and Show plays it to its end at once: one printed line, then the callback with Finished.
+// ready unless a test says none is, and Show plays it to its end at once: one printed line, then the
+// callback with Finished.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -13,6 +14,8 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
+        public static bool ready = true;
+
         public static bool isInitialized
         {
             get { return true; }
@@ -30,7 +33,7 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string zone)
         {
-            return true;
+            return ready;
         }
 
         public static void Show(string zone, ShowOptions options)

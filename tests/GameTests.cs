@@ -23,6 +23,7 @@ public class GameTests : Play
         string screen = Load();
         Assert.Contains("Error: File not found", log.ToString());
         Assert.Contains("[main menu] classic step palettes ads mute", screen);
+        Assert.InRange(Camera.main.orthographicSize * Screen.width / Screen.height, 6.5f, 7f);
 
         Save(new GameData(12, 34, 1));
         Load();
@@ -139,6 +140,8 @@ public class GameTests : Play
         Assert.Equal(final, Text(screen, "best"));
         Assert.Equal(new string('.', 25), Middle(Grid()));
         PlayToGameOver();
+        Block[] pool = PoolManager.BackgroundBlocks();
+        Assert.Equal(pool.Length, pool.Distinct().Count());
         Assert.Contains("[main menu]", Do("home"));
         Do("classic");
         Assert.Equal(new string('.', 25), Middle(Grid()));

@@ -94,6 +94,7 @@ public class Play : IDisposable
         Assert.DoesNotContain("Exception:", log.ToString());
         PlayerPrefs.DeleteAll();
         StandInStore.paid = false;
+        UnityEngine.Advertisements.Advertisement.ready = true;
         Application.platform = RuntimePlatform.LinuxPlayer;
         Directory.Delete(data, true);
     }

@@ -1,4 +1,6 @@
+using System.Threading;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -23,7 +25,23 @@ public class StoreAndAdTests : Play
         Assert.DoesNotContain("an ad played", log.ToString());
 
         Assert.Equal("Ads Active", Text(Do("home", "ads", "pause", "resume", "wait 900"), "ad status"));
+        // A second period: focus comes back after its ad, seconds after the first period's pause.
+        Thread.Sleep(2100);
+        scene.Command("watch");
+        Player.Broadcast("OnApplicationFocus", true);
+        Player.Run(899);
+        Assert.Equal("Ads Disabled", Text(scene.Screen(), "ad status"));
+
+        // An ad-free request with no ad ready grants nothing, not even at the next ad.
+        Assert.Equal("Ads Active", Text(Do("wait 2"), "ad status"));
+        Advertisement.ready = false;
+        Do("watch");
+        Assert.Contains("Ad was not ready", log.ToString());
+        Advertisement.ready = true;
         Do("close", "classic");
+        GameOver();
+        Assert.Contains("an ad played", log.ToString());
+        Do("retry");
         GameOver();
         Assert.Contains("an ad played", log.ToString());
 

@@ -160,7 +160,7 @@ public class GameManager : MonoBehaviour {
 
     private void Awake()
     {
-        Camera.main.orthographicSize = (gridSize - additionalBlockSpacing * gridSize - (spawnGap * 2)) * Screen.height / Screen.width * 0.5f;
+        Camera.main.orthographicSize = (gridSize + additionalBlockSpacing * gridSize - (spawnGap * 2)) * Screen.height / Screen.width * 0.5f;
         PoolManager.SetParentObjects(backgroundBlockParent, foregroundBlockParent, scorePrefabParent);
         PoolManager.InitialisePools(blockPrefab, scorePrefab, gridSize * gridSize, gridSize * gridSize);
 
@@ -1049,6 +1049,7 @@ public class GameManager : MonoBehaviour {
         }
 
         PoolManager.RegisterBackgroundBlocksToPool(backgroundBlocks);
+        backgroundBlocks.Clear();
         PoolManager.RegisterBlocksToPool(usedBlocks);
 
         if (backButtonPressed)

@@ -105,6 +105,7 @@ public class AdManager : MonoBehaviour {
             {
                 this.counter = 0f;
                 this.adsTempDisabled = false;
+                this.timesFocused = 0;
                 this.adStatusText.text = this.adsActive;
             }
         }
@@ -135,6 +136,7 @@ public class AdManager : MonoBehaviour {
         else
         {
             Debug.LogWarning("Ad was not ready. Zone: " + zone);
+            this.tempDisableAds = false;
         }
     }
 
@@ -155,10 +157,12 @@ public class AdManager : MonoBehaviour {
             case ShowResult.Failed:
                 // Fire event
                 Time.timeScale = 1;
+                this.tempDisableAds = false;
                 break;
             case ShowResult.Skipped:
                 // Fire event
                 Time.timeScale = 1;
+                this.tempDisableAds = false;
                 break;
         }
     }
