@@ -290,7 +290,7 @@ public class GameManager : MonoBehaviour {
         {
             var targetPosition = gridEdgePositions[x];
 
-                        if (x == 0||x==1)
+            if (x == 0||x==1)
             {
                 targetPosition.x = 0;
             }
@@ -299,7 +299,7 @@ public class GameManager : MonoBehaviour {
                 targetPosition.y = 0;
             }
 
-                        if (x == 0)
+            if (x == 0)
             {
                 targetPosition.y += 0.25f;
             }
@@ -412,7 +412,7 @@ public class GameManager : MonoBehaviour {
 
         if (edgeSlots.Count > 0)
         {
-            List<int> edgeSpawns = GetRandomSelection<int>(edgeSlots, numberOfBlocksToSpawn);
+            List<int> spawnSlots = GetRandomSelection<int>(edgeSlots, numberOfBlocksToSpawn);
             List<Block> newBlocks = new List<Block>();
 
             if (edge == FromDirection.top)
@@ -420,7 +420,7 @@ public class GameManager : MonoBehaviour {
                 //TopLeft to TopRight
                 for (int x = 0; x < numberOfBlocksToSpawn; x++)
                 {
-                    Block block = CreateBlock((int)edgeSpawns[x], gridSize - 1);
+                    Block block = CreateBlock(spawnSlots[x], gridSize - 1);
                     newBlocks.Add(block);
                 }
 
@@ -431,7 +431,7 @@ public class GameManager : MonoBehaviour {
                 //BottomLeft to BottomRight
                 for (int x = 0; x < numberOfBlocksToSpawn; x++)
                 {
-                    Block block = CreateBlock((int)edgeSpawns[x], 0);
+                    Block block = CreateBlock(spawnSlots[x], 0);
                     newBlocks.Add(block);
 
                 }
@@ -443,7 +443,7 @@ public class GameManager : MonoBehaviour {
                 //BottomLeft to TopLeft
                 for (int x = 0; x < numberOfBlocksToSpawn; x++)
                 {
-                    Block block = CreateBlock(0, (int)edgeSpawns[x]);
+                    Block block = CreateBlock(0, spawnSlots[x]);
                     newBlocks.Add(block);
 
                 }
@@ -455,7 +455,7 @@ public class GameManager : MonoBehaviour {
                 //BottomRight to TopRight
                 for (int x = 0; x < numberOfBlocksToSpawn; x++)
                 {
-                    Block block = CreateBlock(gridSize - 1, (int)edgeSpawns[x]);
+                    Block block = CreateBlock(gridSize - 1, spawnSlots[x]);
                     newBlocks.Add(block);
 
                 }
@@ -707,14 +707,14 @@ public class GameManager : MonoBehaviour {
 
         List<ScoreLabel> scoreLabels = new List<ScoreLabel>();
 
-        for (int y = 1; y < gridSize - 1; y++)
+        for (int x = 1; x < gridSize - 1; x++)
         {
-            for (int x = 1; x < gridSize - 1; x++)
+            for (int y = 1; y < gridSize - 1; y++)
             {
-                Block block = blocks[y, x];
+                Block block = blocks[x, y];
                 if (block)
                 {
-                    block_adjacency_group = TestAdjacent(block.blockColour, y, x);
+                    block_adjacency_group = TestAdjacent(block.blockColour, x, y);
 
                     if (block_adjacency_group.Count >= 3)
                     {
@@ -877,27 +877,27 @@ public class GameManager : MonoBehaviour {
 
     public Vector3 GridTo2DPos(int x, int y, float additionalOffset)
     {
-        Vector3 Position = gridGenerationStart + new Vector3((additionalBlockSpacing + blockSize) * x, (additionalBlockSpacing + blockSize) * y, 0);
+        Vector3 position = gridGenerationStart + new Vector3((additionalBlockSpacing + blockSize) * x, (additionalBlockSpacing + blockSize) * y, 0);
 
         if (x == 0)
         {
-            Position.x -= spawnGap + additionalOffset;
+            position.x -= spawnGap + additionalOffset;
         }
         else if (x == gridSize - 1)
         {
-            Position.x += spawnGap + additionalOffset;
+            position.x += spawnGap + additionalOffset;
         }
 
         if (y == 0)
         {
-            Position.y -= spawnGap + additionalOffset;
+            position.y -= spawnGap + additionalOffset;
         }
         else if (y == gridSize - 1)
         {
-            Position.y += spawnGap + additionalOffset;
+            position.y += spawnGap + additionalOffset;
         }
 
-        return Position;
+        return position;
     }
 
     void ResetBlockCheckStatus()
