@@ -19,7 +19,7 @@ public class InputController : MonoBehaviour, IEndDragHandler, IDragHandler
     public void OnEndDrag(PointerEventData eventData)
     {
 
-        Vector3 dragVector = (Vector3)(eventData.position - eventData.pressPosition).normalized;
+        Vector3 dragVector = (eventData.position - eventData.pressPosition).normalized;
 
         if (processInput)
         {

@@ -76,12 +76,12 @@ public class TweenManager : MonoBehaviour
             }
             else if (i != matches.Count - 1)
             {
-                matches[i].transform.DOScale(Vector3.zero, scaleTime).SetEase(Ease.OutCirc).SetDelay((float)i * (scaleTime / 4f));
+                matches[i].transform.DOScale(Vector3.zero, scaleTime).SetEase(Ease.OutCirc).SetDelay(i * (scaleTime / 4f));
 
             }
             else if (i == matches.Count - 1)
             {
-                matches[i].transform.DOScale(Vector3.zero, scaleTime).SetEase(Ease.OutCirc).SetDelay((float)i * (scaleTime / 4f)).OnComplete(() =>
+                matches[i].transform.DOScale(Vector3.zero, scaleTime).SetEase(Ease.OutCirc).SetDelay(i * (scaleTime / 4f)).OnComplete(() =>
                 {
                     gameManager.OnMatchesComplete(matches);
                 });
@@ -233,7 +233,7 @@ public class TweenManager : MonoBehaviour
 
     public static void FadeCanvasGroup(CanvasGroup group, float time = 0.3f, bool disableInteraction = false)
     {
-        float fadeValue = new float();
+        float fadeValue;
 
         if(group.alpha > 0.1)
         {

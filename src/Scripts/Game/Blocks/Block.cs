@@ -68,7 +68,7 @@ public class Block : MonoBehaviour {
 
     // Getter and setter for a Block's position on the Grid
     public Vector2 gridPosition {
-        get { return new Vector3(x,y); }
+        get { return new Vector2(x,y); }
         set { x = (int)value.x; y = (int)value.y; }
     }
 
