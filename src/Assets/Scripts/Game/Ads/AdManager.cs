@@ -17,7 +17,7 @@ public class AdManager : MonoBehaviour {
 
     private string adsInactive = "Ads Disabled";
 
-    private int adsDisabledseconds = 900;
+    private int adsDisabledSeconds = 900;
 
     private DateTime timeMinimised;
 
@@ -101,7 +101,7 @@ public class AdManager : MonoBehaviour {
         {
             this.counter += Time.deltaTime;
 
-            if (this.counter >= this.adsDisabledseconds)
+            if (this.counter >= this.adsDisabledSeconds)
             {
                 this.counter = 0f;
                 this.adsTempDisabled = false;
